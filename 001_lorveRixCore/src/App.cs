@@ -1,18 +1,15 @@
 using Acr.UserDialogs;
+using lorveRix.Core.ClientApi;
 using lorveRix.Core.Localization;
 using lorveRix.Core.Services;
 using lorveRix.Core.Services.Interface;
 using MvvmCross;
 using MvvmCross.Base;
-using MvvmCross.Core;
-using MvvmCross.Exceptions;
 using MvvmCross.IoC;
 using MvvmCross.Localization;
 using MvvmCross.Logging;
 using MvvmCross.Navigation;
-using MvvmCross.Plugin.Json;
 using MvvmCross.ViewModels;
-using MvvmCross.WeakSubscription;
 using System.Collections.Concurrent;
 using Xamarin.Essentials;
 
@@ -33,6 +30,10 @@ namespace lorveRix.Core
             // resolved rather than at registration.
             Mvx.IoCProvider.RegisterSingleton<IUserDialogs>(() =>  UserDialogs.Instance);
 
+            Mvx.IoCProvider.ConstructAndRegisterSingleton<IClientApiService, ClientApiService>();
+            Mvx.IoCProvider.ConstructAndRegisterSingleton<IDataEncryptor, DataEncryptor>();
+            Mvx.IoCProvider.ConstructAndRegisterSingleton<SubscriptionService, SubscriptionService>();
+            Mvx.IoCProvider.ConstructAndRegisterSingleton<IToastService, ToastService>();
             Mvx.IoCProvider.ConstructAndRegisterSingleton<IErrorService, ErrorService>();
             Mvx.IoCProvider.ConstructAndRegisterSingleton<IApplicationService, ApplicationService>();
 

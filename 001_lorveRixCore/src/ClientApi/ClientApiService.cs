@@ -20,21 +20,21 @@ namespace lorveRix.Core.ClientApi
     {
         #region variable declarations
 
-        private const string _baseUrl = "https://www.learning-portal.example";
-        private const string _pathTokenPhp = _baseUrl + "/portal/local/ws/token.php";
-        private const string _pathRegisterPhp = _baseUrl + "/portal/json/json.php";
-        private const string _pathServerPhp = _baseUrl + "/portal/webservice/rest/server.php";
-        private const string _pathSubscriptionActivation = _baseUrl + "/portal/ios/index.php";
-        private const string _pathGetDevices = _baseUrl + "/portal/json/list_devices.php";
-        private const string _pathRemoveDevice = _baseUrl + "/portal/json/remove_devices.php";
+        private static readonly string _baseUrl = Environment.GetEnvironmentVariable("LORVERIX_PORTAL_URL") ?? "https://www.learning-portal.example";
+        private static readonly string _pathTokenPhp = _baseUrl + "/portal/local/ws/token.php";
+        private static readonly string _pathRegisterPhp = _baseUrl + "/portal/json/json.php";
+        private static readonly string _pathServerPhp = _baseUrl + "/portal/webservice/rest/server.php";
+        private static readonly string _pathSubscriptionActivation = _baseUrl + "/portal/ios/index.php";
+        private static readonly string _pathGetDevices = _baseUrl + "/portal/json/list_devices.php";
+        private static readonly string _pathRemoveDevice = _baseUrl + "/portal/json/remove_devices.php";
         /// <summary>
         /// The path ends in a trailing space, which goes into the request URL as written; check how
         /// the server treats it before editing this constant.
         /// </summary>
-        private const string _pathGetCurrentSemester = _baseUrl + "/portal/json/list_semester.php ";
-        private const string _pathCheckDownloadLesson = _baseUrl + "/portal/json/download_first.php";
-        private const string _pathIncrementDownloadLesson = _baseUrl + "/portal/json/download_second.php";
-        private const string _pathSenderror = _baseUrl + "/portal/api/json.php";
+        private static readonly string _pathGetCurrentSemester = _baseUrl + "/portal/json/list_semester.php ";
+        private static readonly string _pathCheckDownloadLesson = _baseUrl + "/portal/json/download_first.php";
+        private static readonly string _pathIncrementDownloadLesson = _baseUrl + "/portal/json/download_second.php";
+        private static readonly string _pathSenderror = _baseUrl + "/portal/api/json.php";
 
         HttpClient _httpClient;
 

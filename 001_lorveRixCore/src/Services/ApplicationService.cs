@@ -93,7 +93,7 @@ namespace lorveRix.Core.Services
                 // Blocks the event thread for up to the 5000 ms timeout until the reachability
                 // check returns, so IsConnected is set before the message below is published.
                 // IsOfflineMode is not cleared when the host is reachable again.
-                Task.Run(async () => { IsConnected = await CrossConnectivity.Current.IsRemoteReachable("service.example", 80, 5000); }).Wait();
+                Task.Run(async () => { IsConnected = await _clientApiService.IsHostReachable(); }).Wait();
             }
 
             _messenger.Publish(new ConnectivityStateMessage(this, IsConnected));
@@ -124,6 +124,7 @@ namespace lorveRix.Core.Services
             await LoadKey();
             await LoadUserCredentials();
             await LoadUser();
+            await LoadSemester();
 
             await _subscriptionService.Setup();
 
@@ -425,6 +426,10 @@ namespace lorveRix.Core.Services
                 if (IsConnected == false)
                 {
                     IsOfflineMode = true;
+                }
+                else
+                {
+                    await _errorService.TrackStoredErrors();
                 }
             }
 

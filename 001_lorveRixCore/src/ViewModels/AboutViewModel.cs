@@ -3,7 +3,6 @@ using lorveRix.Core.Localization;
 using lorveRix.Core.Services.Interface;
 using lorveRix.Core.Utils;
 using MvvmCross.Commands;
-using MvvmCross.Exceptions;
 using MvvmCross.IoC;
 using MvvmCross.Logging;
 using MvvmCross.Navigation;

@@ -64,9 +64,9 @@ namespace lorveRix.Core.ViewModels
                             password = ApplicationService.UserCredentials.Password
                         });
                         var loginResult = Helpers.TreatLoginResult(token);
-                        // Any state other than Active sends the user to the login screen with
+                        // Any state other than OK sends the user to the login screen with
                         // true.
-                        if (loginResult.LoginState != LoginStates.Active)
+                        if (loginResult.LoginState != LoginState.OK)
                         {
                             await NavigationService.Navigate<LoginViewModel, bool>(true);
                         }
@@ -76,6 +76,8 @@ namespace lorveRix.Core.ViewModels
                             // login, so the offline window restarts from now.
                             ApplicationService.Token = token.token;
                             await ApplicationService.StoreLastTimeConnected();
+                            var semester = await _clientApiService.GetCurrentSemesterDates(token.token);
+                            await ApplicationService.StoreSemester(new Semester { DateBegin = semester.DateBegin, DateEnd = semester.DateEnd });
                             await GoHome();
                         }
                     }

@@ -99,7 +99,7 @@ namespace lorveRix.Core.ViewModels
 
                         // Only a successful login stores anything; any other state leaves the
                         // stored token and credentials untouched.
-                        if (loginResult.LoginState == LoginState.Succeded)
+                        if (loginResult.LoginState == LoginState.OK)
                         {
                             // User info is fetched before anything is stored, so a failure here
                             // leaves no partial session behind.
@@ -121,6 +121,8 @@ namespace lorveRix.Core.ViewModels
                                 PhotoProfileUrl = userInfo.userpictureurl
                             });
                             await ApplicationService.StoreLastTimeConnected();
+                            var semester = await _clientApiService.GetCurrentSemesterDates(result.token);
+                            await ApplicationService.StoreSemester(new Semester { DateBegin = semester.DateBegin, DateEnd = semester.DateEnd });
 
                             // The welcome screen is shown until the "ShowWelcomeView" preference
                             // is set to false, defaulting to true.

@@ -66,5 +66,17 @@ namespace lorveRix.Core.ViewModels
                 OnException(e);
             }
         }
+
+        public void GoSubscriptionView()
+        {
+            try
+            {
+                NavigationService.Navigate<SubscriptionViewModel>();
+            }
+            catch (Exception e)
+            {
+                OnException(e);
+            }
+        }
     }
 }

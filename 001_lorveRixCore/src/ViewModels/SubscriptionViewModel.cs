@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using lorveRix.Core.Services;
 using lorveRix.Core.Services.Interface;
 using MvvmCross.Commands;
 using MvvmCross.Logging;

@@ -1,7 +1,5 @@
 using lorveRix.Core.Services;
 using lorveRix.Core.Services.Interface;
-using lorveRix.Core.ViewModels.Base;
-using lorveRix.Core.ViewModels.Home;
 using lorveRix.Core.Models;
 using MvvmCross;
 using MvvmCross.Base;
