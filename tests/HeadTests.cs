@@ -8,60 +8,30 @@ using lorveRix.Droid.Common;
 using lorveRix.Droid.Views;
 using MvvmCross.DroidX.RecyclerView;
 using Stubs.Android;
-using Stubs.Portal;
-using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 
 namespace lorveRix.Tests
 {
     /// <summary>
-    /// The Android head through its own start (MainApplication, Setup, App, AppStart) on the phone stand-in, against the portal stand-in.
+    /// PLAN.md's job 8 (Course) on the Android head's CourseView, through the app's own start on the phone stand-in,
+    /// against the portal stand-in.
     /// </summary>
-    public class HeadTests : IDisposable
+    public class HeadTests : AppHarness
     {
-        private readonly PortalServer _portal = PortalServer.Start();
-
-        public void Dispose() => _portal.Stop();
-
-        private static void Until(Func<bool> condition)
-        {
-            for (var deadline = DateTime.Now.AddSeconds(30); !condition(); Thread.Sleep(50))
-            {
-                if (DateTime.Now > deadline) throw new TimeoutException();
-            }
-        }
-
-        private static T WaitFor<T>(Func<T> probe) where T : class
-        {
-            T found = null;
-            Until(() => (found = probe()) != null);
-            return found;
-        }
-
         [Fact]
-        public void CourseView_PlaysStreamedAndDownloadedLessons_AndSizesThePlayerOnRotation()
+        public void Job08_CourseListsItsLessons_PlaysTheSelectedStreamedOrDownloaded_RotationSizesThePlayer()
         {
-            var dataDir = Path.Combine(Path.GetTempPath(), "lorveRix-head-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("DEVICE_DATA_DIR", dataDir);
-            Phone.Launch(typeof(MainApplication).Assembly);
-            var login = WaitFor(() => Phone.Presenter.Top is LoginViewModel l && l.IsConnected ? l : null);
-            login.Username = "student10";
-            login.Password = "Student10";
-            login.LoginCommand.Execute();
-            WaitFor(() => Phone.Presenter.Top as WelcomeViewModel).SkipCommand.Execute();
-            var home = WaitFor(() => Phone.Presenter.Top is HomeViewModel h && h.Courses?.Count > 0 ? h : null);
-            home.OpenCourseCommand.Execute(home.Courses.First(c => c.Id == 4));
-
-            var view = WaitFor(() => Phone.Presenter.ViewOf(Phone.Presenter.Top) as CourseView);
+            OpenCourse(SignIn(), 4);
+            var view = (CourseView)Phone.Presenter.ViewOf(Top);
             var list = view.FindViewById<MvxRecyclerView>(Resource.Id.listLessons);
             Until(() => list.ChildCount == 2);
             var lessons = view.ViewModel.Lessons;
-            lessons[1].DownloadCommand.Execute();
-            Until(() => lessons[1].IsDownloaded);
+            Assert.True(lessons.All(l => l.NotDownload));
+            Download(lessons[1]);
 
             var playerView = view.FindViewById<PlayerView>(Resource.Id.playerView);
             var player = playerView.Player;
@@ -77,11 +47,12 @@ namespace lorveRix.Tests
             Assert.Equal(lessons[0].Url, player.MediaUri.ToString());
             Assert.True(player.LoadedBytes > 0);
             lock (seen) Assert.Equal(new[] { Player.StateBuffering + ":Visible", Player.StateReady + ":Gone" }, seen);
+            Assert.Equal((Color.SkyBlue, lessons[0].Title), (lessons[0].BackgroundColor, view.ViewModel.SelectedLessonTitle));
 
             // Downloaded: the local file.
             list.GetChildAt(1).PerformClick();
             Until(() => player.PlaybackState == Player.StateReady && player.MediaUri.ToString() != lessons[0].Url);
-            Assert.Equal(Path.Combine(dataDir, "2/lessons/402.mp4"), player.MediaUri.ToString());
+            Assert.Equal(Path.Combine(DataDir, "2/lessons/402.mp4"), player.MediaUri.ToString());
             Assert.Equal(new FileInfo(player.MediaUri.Path).Length, player.LoadedBytes);
 
             var appBar = view.FindViewById<View>(Resource.Id.appBarLayout);

@@ -20,6 +20,9 @@ namespace Stubs.Android
     {
         public static MvxAndroidViewPresenter Presenter => (MvxAndroidViewPresenter)Mvx.IoCProvider.Resolve<IMvxViewPresenter>();
 
+        /// <summary>The phone's free storage in bytes when set (a nearly full phone); null: the free space of the machine's drive.</summary>
+        public static long? FreeSpace { get; set; }
+
         /// <summary>Starts the app of the head assembly; the app start then runs in the background.</summary>
         public static Application Launch(Assembly head)
         {

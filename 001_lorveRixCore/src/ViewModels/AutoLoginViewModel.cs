@@ -88,8 +88,8 @@ namespace lorveRix.Core.ViewModels
                         {
                             // Expired offline access drops the session and the downloaded lessons
                             // before asking for a new login.
-                            await ApplicationService.Unload();
                             await ApplicationService.ClearAllStoredLessons();
+                            await ApplicationService.Unload();
                             await NavigationService.Navigate<LoginViewModel, bool>(false);
                         }
                         else

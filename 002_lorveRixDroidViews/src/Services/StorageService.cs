@@ -1,5 +1,3 @@
-using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 
 using Android.App;
@@ -9,18 +7,13 @@ using lorveRix.Core.Services.Interface;
 namespace lorveRix.Droid.Services
 {
     /// <summary>
-    /// Free space of the drive that holds the app's files folder.
+    /// Free space where the app's files folder lies.
     /// </summary>
     public class StorageService : IStorageService
     {
         public Task<ulong> GetFreeSpace()
         {
-            var path = Application.Context.FilesDir.AbsolutePath;
-            var drive = DriveInfo.GetDrives()
-                .Where(d => path.StartsWith(d.RootDirectory.FullName))
-                .OrderByDescending(d => d.RootDirectory.FullName.Length)
-                .First();
-            return Task.FromResult((ulong)drive.AvailableFreeSpace);
+            return Task.FromResult((ulong)Application.Context.FilesDir.UsableSpace);
         }
     }
 }
