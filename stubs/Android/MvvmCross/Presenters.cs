@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 
 namespace MvvmCross.Platforms.Android.Presenters
 {
@@ -107,6 +108,16 @@ namespace MvvmCross.Platforms.Android.Presenters
             {
                 base.OnClosed(viewModel);
             }
+        }
+
+        /// <summary>The back key: a fragment kept off the back stack leaves with its host activity.</summary>
+        public override async Task<bool> Back()
+        {
+            if (ViewOf(Top) is MvxFragment fragment && fragment.GetType().GetCustomAttribute<MvxFragmentPresentationAttribute>()?.AddToBackStack == false)
+            {
+                await Close(Top);
+            }
+            return await base.Back();
         }
 
         /// <summary>The revealed screen appears (its activity resumes), unless another opened over it meanwhile.</summary>

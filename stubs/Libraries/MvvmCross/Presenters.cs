@@ -19,6 +19,9 @@ namespace MvvmCross.Presenters
     {
         private readonly List<IMvxViewModel> _stack = new List<IMvxViewModel>();
 
+        /// <summary>Screens change one at a time, as on the phone's UI thread.</summary>
+        private readonly object _uiThread = new object();
+
         public event EventHandler Changed;
 
         public IReadOnlyList<IMvxViewModel> Stack
@@ -34,24 +37,30 @@ namespace MvvmCross.Presenters
         public virtual Task<bool> Show(MvxViewModelRequest request)
         {
             var viewModel = ((MvxViewModelInstanceRequest)request).ViewModelInstance;
-            lock (_stack) _stack.Add(viewModel);
-            OnShown(viewModel);
-            Changed?.Invoke(this, EventArgs.Empty);
+            lock (_uiThread)
+            {
+                lock (_stack) _stack.Add(viewModel);
+                OnShown(viewModel);
+                Changed?.Invoke(this, EventArgs.Empty);
+            }
             return Task.FromResult(true);
         }
 
         public virtual Task<bool> Close(IMvxViewModel viewModel)
         {
-            IMvxViewModel top;
-            lock (_stack)
+            lock (_uiThread)
             {
-                var wasTop = _stack.LastOrDefault() == viewModel;
-                if (!_stack.Remove(viewModel)) return Task.FromResult(false);
-                top = wasTop ? _stack.LastOrDefault() : null;
+                IMvxViewModel top;
+                lock (_stack)
+                {
+                    var wasTop = _stack.LastOrDefault() == viewModel;
+                    if (!_stack.Remove(viewModel)) return Task.FromResult(false);
+                    top = wasTop ? _stack.LastOrDefault() : null;
+                }
+                OnClosed(viewModel);
+                if (top != null) OnRevealed(top);
+                Changed?.Invoke(this, EventArgs.Empty);
             }
-            OnClosed(viewModel);
-            if (top != null) OnRevealed(top);
-            Changed?.Invoke(this, EventArgs.Empty);
             return Task.FromResult(true);
         }
 
