@@ -28,14 +28,10 @@ namespace MvvmValidation
             _rules.Add(new KeyValuePair<string, Func<RuleResult>>(target, validateDelegate));
         }
 
-        public ValidationResult Validate(string target) => Run(_rules.Where(r => r.Key == target));
-
-        public ValidationResult ValidateAll() => Run(_rules);
-
-        private static ValidationResult Run(IEnumerable<KeyValuePair<string, Func<RuleResult>>> rules)
+        public ValidationResult Validate(string target)
         {
             var result = new ValidationResult();
-            foreach (var rule in rules)
+            foreach (var rule in _rules.Where(r => r.Key == target))
             {
                 if (result.ErrorList.Any(e => e.Target == rule.Key)) continue;
                 var outcome = rule.Value();

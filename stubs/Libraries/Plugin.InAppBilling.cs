@@ -17,7 +17,6 @@ namespace Plugin.InAppBilling
     {
         bool CanMakePayments { get; }
         Task<bool> ConnectAsync();
-        Task DisconnectAsync();
         Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds);
         Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string obfuscatedAccountId = null);
     }
@@ -31,8 +30,6 @@ namespace Plugin.InAppBilling
         public bool CanMakePayments => true;
 
         public Task<bool> ConnectAsync() => Task.FromResult(true);
-
-        public Task DisconnectAsync() => Task.CompletedTask;
 
         public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds)
         {

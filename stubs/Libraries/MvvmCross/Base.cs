@@ -41,7 +41,6 @@ namespace MvvmCross.Base
     public interface IMvxMainThreadAsyncDispatcher
     {
         Task ExecuteOnMainThreadAsync(Action action, bool maskExceptions = true);
-        Task ExecuteOnMainThreadAsync(Func<Task> action, bool maskExceptions = true);
     }
 
     /// <summary>The device has one thread of its own, so work runs inline; masked exceptions are swallowed.</summary>
@@ -49,18 +48,14 @@ namespace MvvmCross.Base
     {
         public Task ExecuteOnMainThreadAsync(Action action, bool maskExceptions = true)
         {
-            return ExecuteOnMainThreadAsync(() => { action(); return Task.CompletedTask; }, maskExceptions);
-        }
-
-        public async Task ExecuteOnMainThreadAsync(Func<Task> action, bool maskExceptions = true)
-        {
             try
             {
-                await action();
+                action();
             }
             catch when (maskExceptions)
             {
             }
+            return Task.CompletedTask;
         }
     }
 }

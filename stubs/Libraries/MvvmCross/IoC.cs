@@ -12,13 +12,8 @@ namespace MvvmCross.IoC
         void RegisterSingleton<T>(Func<T> factory);
         TInterface ConstructAndRegisterSingleton<TInterface, TType>() where TType : TInterface;
         void LazyConstructAndRegisterSingleton<TInterface, TType>() where TType : TInterface;
-        void RegisterType<TInterface, TType>() where TType : TInterface;
         T Resolve<T>();
         object Resolve(Type type);
-        bool CanResolve<T>();
-        bool CanResolve(Type type);
-        bool TryResolve<T>(out T resolved);
-        T IoCConstruct<T>();
         object IoCConstruct(Type type);
     }
 
@@ -42,16 +37,13 @@ namespace MvvmCross.IoC
 
         public TInterface ConstructAndRegisterSingleton<TInterface, TType>() where TType : TInterface
         {
-            var instance = IoCConstruct<TType>();
+            var instance = (TType)IoCConstruct(typeof(TType));
             RegisterSingleton<TInterface>(instance);
             return instance;
         }
 
         public void LazyConstructAndRegisterSingleton<TInterface, TType>() where TType : TInterface
-            => RegisterSingleton<TInterface>(() => IoCConstruct<TType>());
-
-        public void RegisterType<TInterface, TType>() where TType : TInterface
-            => Register(typeof(TInterface), () => IoCConstruct(typeof(TType)));
+            => RegisterSingleton<TInterface>(() => (TType)IoCConstruct(typeof(TType)));
 
         public T Resolve<T>() => (T)Resolve(typeof(T));
 
@@ -63,22 +55,6 @@ namespace MvvmCross.IoC
             if (!IsConstructible(type)) throw new InvalidOperationException($"Failed to resolve type {type.FullName}");
             return IoCConstruct(type);
         }
-
-        public bool CanResolve<T>() => CanResolve(typeof(T));
-
-        public bool CanResolve(Type type)
-        {
-            lock (_factories) return _factories.ContainsKey(type) || IsConstructible(type);
-        }
-
-        public bool TryResolve<T>(out T resolved)
-        {
-            var found = CanResolve<T>();
-            resolved = found ? Resolve<T>() : default(T);
-            return found;
-        }
-
-        public T IoCConstruct<T>() => (T)IoCConstruct(typeof(T));
 
         public object IoCConstruct(Type type)
         {

@@ -11,24 +11,21 @@ namespace MvvmCross.Navigation
     {
         Task Navigate<TViewModel>() where TViewModel : IMvxViewModel;
         Task Navigate<TViewModel, TParameter>(TParameter param) where TViewModel : IMvxViewModel<TParameter>;
-        Task Navigate(Type viewModelType);
         Task<bool> Close(IMvxViewModel viewModel);
     }
 
     /// <summary>Constructs, prepares and initializes the view model, then shows it through the registered presenter.</summary>
     public class MvxNavigationService : IMvxNavigationService
     {
-        public Task Navigate<TViewModel>() where TViewModel : IMvxViewModel => Navigate(typeof(TViewModel));
+        public Task Navigate<TViewModel>() where TViewModel : IMvxViewModel
+        {
+            return Show((IMvxViewModel)Mvx.IoCProvider.IoCConstruct(typeof(TViewModel)), () => { });
+        }
 
         public Task Navigate<TViewModel, TParameter>(TParameter param) where TViewModel : IMvxViewModel<TParameter>
         {
             var viewModel = (TViewModel)Mvx.IoCProvider.IoCConstruct(typeof(TViewModel));
             return Show(viewModel, () => viewModel.Prepare(param));
-        }
-
-        public Task Navigate(Type viewModelType)
-        {
-            return Show((IMvxViewModel)Mvx.IoCProvider.IoCConstruct(viewModelType), () => { });
         }
 
         public Task<bool> Close(IMvxViewModel viewModel) => Mvx.IoCProvider.Resolve<IMvxViewPresenter>().Close(viewModel);

@@ -41,18 +41,15 @@ namespace MvvmCross.ViewModels
         public virtual void ViewDestroy(bool viewFinishing = true) { }
     }
 
-    /// <summary>View model holding the navigation service and a log.</summary>
+    /// <summary>View model holding the navigation service.</summary>
     public abstract class MvxNavigationViewModel : MvxViewModel
     {
         protected MvxNavigationViewModel(IMvxLogProvider logProvider, IMvxNavigationService navigationService)
         {
-            Log = logProvider.GetLogFor(GetType());
             NavigationService = navigationService;
         }
 
         protected IMvxNavigationService NavigationService { get; }
-
-        protected IMvxLog Log { get; }
     }
 
     /// <summary>The app object set up at start.</summary>
@@ -142,17 +139,12 @@ namespace MvvmCross.ViewModels
         }
     }
 
-    /// <summary>Observable collection that can add many items.</summary>
+    /// <summary>Observable collection built from a list.</summary>
     public class MvxObservableCollection<T> : ObservableCollection<T>
     {
         public MvxObservableCollection() { }
 
         public MvxObservableCollection(IEnumerable<T> items) : base(items) { }
-
-        public void AddRange(IEnumerable<T> items)
-        {
-            foreach (var item in items) Add(item);
-        }
     }
 
     /// <summary>A request from the view model to its view.</summary>

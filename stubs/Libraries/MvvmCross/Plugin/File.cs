@@ -15,7 +15,6 @@ namespace MvvmCross.Plugin.File
         void WriteFile(string path, byte[] contents);
         void WriteFile(string path, Action<Stream> writeMethod);
         bool TryReadBinaryFile(string path, out byte[] contents);
-        bool TryReadTextFile(string path, out string contents);
         Stream OpenRead(string path);
         Stream OpenWrite(string path);
         void DeleteFile(string path);
@@ -52,12 +51,6 @@ namespace MvvmCross.Plugin.File
         public bool TryReadBinaryFile(string path, out byte[] contents)
         {
             contents = Exists(path) ? System.IO.File.ReadAllBytes(NativePath(path)) : null;
-            return contents != null;
-        }
-
-        public bool TryReadTextFile(string path, out string contents)
-        {
-            contents = Exists(path) ? System.IO.File.ReadAllText(NativePath(path)) : null;
             return contents != null;
         }
 
