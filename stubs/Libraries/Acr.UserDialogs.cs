@@ -3,7 +3,6 @@ using Stubs;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace Acr.UserDialogs
@@ -24,10 +23,10 @@ namespace Acr.UserDialogs
     public interface IUserDialogs
     {
         IDisposable Alert(string message, string title = null, string okText = null);
-        Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null);
+        Task AlertAsync(string message, string title = null, string okText = null);
         IDisposable Confirm(ConfirmConfig config);
-        Task<bool> ConfirmAsync(ConfirmConfig config, CancellationToken? cancelToken = null);
-        void ShowLoading(string title = null, MaskType? maskType = null);
+        Task<bool> ConfirmAsync(ConfirmConfig config);
+        void ShowLoading(string title = null);
         void HideLoading();
         IDisposable Toast(ToastConfig config);
     }
@@ -48,7 +47,7 @@ namespace Acr.UserDialogs
             return new Dismissal(() => { });
         }
 
-        public Task AlertAsync(string message, string title = null, string okText = null, CancellationToken? cancelToken = null)
+        public Task AlertAsync(string message, string title = null, string okText = null)
         {
             Alert(message, title, okText);
             return Task.CompletedTask;
@@ -56,7 +55,7 @@ namespace Acr.UserDialogs
 
         public IDisposable Confirm(ConfirmConfig config) => Ask(config, ok => { });
 
-        public Task<bool> ConfirmAsync(ConfirmConfig config, CancellationToken? cancelToken = null)
+        public Task<bool> ConfirmAsync(ConfirmConfig config)
         {
             var answered = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
             Ask(config, answered.SetResult);
@@ -75,7 +74,7 @@ namespace Acr.UserDialogs
             answer(ok);
         }
 
-        public void ShowLoading(string title = null, MaskType? maskType = null) => DeviceScreen.Print("loading", title ?? "");
+        public void ShowLoading(string title = null) => DeviceScreen.Print("loading", title ?? "");
 
         public void HideLoading() => DeviceScreen.Print("loading-hidden", "");
 
@@ -131,24 +130,6 @@ namespace Acr.UserDialogs
         public Color? BackgroundColor { get; set; }
         public ToastPosition Position { get; set; } = ToastPosition.Bottom;
         public TimeSpan Duration { get; set; } = TimeSpan.FromSeconds(2.5);
-
-        public ToastConfig SetBackgroundColor(Color color)
-        {
-            BackgroundColor = color;
-            return this;
-        }
-
-        public ToastConfig SetPosition(ToastPosition position)
-        {
-            Position = position;
-            return this;
-        }
-
-        public ToastConfig SetDuration(TimeSpan duration)
-        {
-            Duration = duration;
-            return this;
-        }
     }
 
     /// <summary>Where a toast shows.</summary>
@@ -156,14 +137,5 @@ namespace Acr.UserDialogs
     {
         Top,
         Bottom
-    }
-
-    /// <summary>How the loading dialog masks the screen.</summary>
-    public enum MaskType
-    {
-        Black,
-        Clear,
-        Gradient,
-        None
     }
 }

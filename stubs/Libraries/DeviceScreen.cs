@@ -4,12 +4,10 @@ using System.Collections.Generic;
 
 namespace Stubs
 {
-    /// <summary>The device's text screen: prints each line to the console, keeps it and announces it.</summary>
+    /// <summary>The device's text screen: prints each line to the console and keeps it.</summary>
     public static class DeviceScreen
     {
         private static readonly List<string> _lines = new List<string>();
-
-        public static event Action<string> Printed;
 
         public static List<string> Lines
         {
@@ -21,7 +19,6 @@ namespace Stubs
             var line = $"[{kind}] {text}";
             lock (_lines) _lines.Add(line);
             Console.Out.WriteLine(line);
-            Printed?.Invoke(line);
         }
 
         public static void Clear()

@@ -33,22 +33,20 @@ namespace Plugin.InAppBilling
 
         public Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds)
         {
-            return Task.FromResult<IEnumerable<InAppBillingProduct>>(productIds.Select(id => new InAppBillingProduct { ProductId = id, Name = id, LocalizedPrice = "9.99", CurrencyCode = "USD" }).ToList());
+            return Task.FromResult<IEnumerable<InAppBillingProduct>>(productIds.Select(id => new InAppBillingProduct { LocalizedPrice = "9.99", CurrencyCode = "USD" }).ToList());
         }
 
         public async Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string obfuscatedAccountId = null)
         {
-            if (!PaysForTests) throw new InAppBillingPurchaseException(PurchaseError.PaymentInvalid, "The payment was not made.");
+            if (!PaysForTests) throw new InAppBillingPurchaseException("The payment was not made.");
             var id = Guid.NewGuid().ToString("N");
-            return new InAppBillingPurchase { Id = id, ProductId = productId, PurchaseToken = "receipt-" + id, State = PurchaseState.Purchased };
+            return new InAppBillingPurchase { Id = id, PurchaseToken = "receipt-" + id };
         }
     }
 
     /// <summary>A product on sale.</summary>
     public class InAppBillingProduct
     {
-        public string ProductId { get; set; }
-        public string Name { get; set; }
         public string LocalizedPrice { get; set; }
         public string CurrencyCode { get; set; }
     }
@@ -57,40 +55,20 @@ namespace Plugin.InAppBilling
     public class InAppBillingPurchase
     {
         public string Id { get; set; }
-        public string ProductId { get; set; }
         public string PurchaseToken { get; set; }
-        public PurchaseState State { get; set; }
     }
 
     /// <summary>A refused purchase.</summary>
     public class InAppBillingPurchaseException : Exception
     {
-        public InAppBillingPurchaseException(PurchaseError error, string message) : base(message)
+        public InAppBillingPurchaseException(string message) : base(message)
         {
-            PurchaseError = error;
         }
-
-        public PurchaseError PurchaseError { get; }
     }
 
     /// <summary>Kinds of product.</summary>
     public enum ItemType
     {
-        InAppPurchase,
         Subscription
-    }
-
-    /// <summary>Why a purchase failed.</summary>
-    public enum PurchaseError
-    {
-        BillingUnavailable,
-        PaymentInvalid,
-        UserCancelled
-    }
-
-    /// <summary>State of a purchase.</summary>
-    public enum PurchaseState
-    {
-        Purchased
     }
 }

@@ -2,7 +2,6 @@
 using Stubs;
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization.Json;
 using System.Threading.Tasks;
@@ -20,8 +19,6 @@ namespace Xamarin.Essentials
 
         public static bool Get(string key, bool defaultValue) => bool.Parse(Get(key, defaultValue.ToString()));
 
-        public static int Get(string key, int defaultValue) => int.Parse(Get(key, defaultValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
-
         public static string Get(string key, string defaultValue)
         {
             lock (_lock) return Load().TryGetValue(key, out var value) ? value : defaultValue;
@@ -29,13 +26,7 @@ namespace Xamarin.Essentials
 
         public static void Set(string key, bool value) => Set(key, value.ToString());
 
-        public static void Set(string key, int value) => Set(key, value.ToString(CultureInfo.InvariantCulture));
-
         public static void Set(string key, string value) => Change(values => values[key] = value);
-
-        public static void Remove(string key) => Change(values => values.Remove(key));
-
-        public static void Clear() => Change(values => values.Clear());
 
         private static Dictionary<string, string> Load()
         {
@@ -73,8 +64,7 @@ namespace Xamarin.Essentials
     /// <summary>How the browser opens.</summary>
     public enum BrowserLaunchMode
     {
-        SystemPreferred,
-        External
+        SystemPreferred
     }
 
     /// <summary>Shares text; the device shows what it would share.</summary>
@@ -82,7 +72,7 @@ namespace Xamarin.Essentials
     {
         public static Task RequestAsync(ShareTextRequest request)
         {
-            DeviceScreen.Print("share", string.Join(" ", new[] { request.Title, request.Text, request.Uri }).Trim());
+            DeviceScreen.Print("share", request.Uri);
             return Task.CompletedTask;
         }
     }
@@ -90,9 +80,7 @@ namespace Xamarin.Essentials
     /// <summary>What to share.</summary>
     public class ShareTextRequest
     {
-        public string Text { get; set; }
         public string Uri { get; set; }
-        public string Title { get; set; }
     }
 
     /// <summary>The app's data folder: DEVICE_DATA_DIR, else a folder in the temp folder; created on access.</summary>

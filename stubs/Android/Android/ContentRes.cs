@@ -12,7 +12,6 @@ namespace Android.Content.Res
     /// <summary>Which way the device is held.</summary>
     public enum Orientation
     {
-        Undefined,
         Portrait,
         Landscape
     }
@@ -56,8 +55,6 @@ namespace Android.Content.Res
 
         public int GetIdentifier(string name, string defType, string defPackage) =>
             (int)_fields.First(f => f.Name == name && f.DeclaringType.Name.Equals(defType, StringComparison.OrdinalIgnoreCase)).GetValue(null);
-
-        public string GetString(int id) => _strings[GetResourceEntryName(id)];
 
         /// <summary>A "@string/name" reference's text; other values as they are.</summary>
         internal string Resolve(string value) => value != null && value.StartsWith("@string/") ? _strings[value.Substring(8)] : value;

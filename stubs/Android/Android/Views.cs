@@ -16,7 +16,6 @@ namespace Android.Views
     public enum ViewStates
     {
         Visible = 0,
-        Invisible = 4,
         Gone = 8
     }
 
@@ -115,13 +114,9 @@ namespace Android.Views
         public void ClearFlags(WindowManagerFlags flags) => Attributes.Flags &= ~flags;
     }
 
-    /// <summary>A window's layout and flags.</summary>
-    public class WindowManagerLayoutParams : ViewGroup.LayoutParams
+    /// <summary>A window's flags.</summary>
+    public class WindowManagerLayoutParams : Java.Lang.Object
     {
-        public WindowManagerLayoutParams() : base(MatchParent, MatchParent)
-        {
-        }
-
         public WindowManagerFlags Flags { get; set; }
     }
 
@@ -147,7 +142,7 @@ namespace Android.Views
 
     /// <summary>
     /// Builds a view tree from a layout file of the head: each tag names a view class of this stand-in or of the head;
-    /// android:id, layout_width/height, visibility and other string attributes (text, title) are set; with a data context
+    /// android:id, layout_width/height and other string attributes (text, title) are set; with a data context
     /// (binding inflation) local:MvxBind and local:MvxItemTemplate are applied.
     /// </summary>
     public class LayoutInflater : Java.Lang.Object
@@ -206,9 +201,6 @@ namespace Android.Views
                     break;
                 case "layout_height":
                     view.LayoutParameters.Height = Size(value);
-                    break;
-                case "visibility":
-                    view.Visibility = (ViewStates)Enum.Parse(typeof(ViewStates), value, true);
                     break;
                 default:
                     var property = view.GetType().GetProperty(char.ToUpperInvariant(name[0]) + name.Substring(1));

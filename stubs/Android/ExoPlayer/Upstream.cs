@@ -19,8 +19,6 @@ namespace Com.Google.Android.Exoplayer2.Upstream
     /// <summary>Reads media data: Open gives the length (-1 unknown), Read gives -1 at the end.</summary>
     public interface IDataSource
     {
-        global::Android.Net.Uri Uri { get; }
-
         long Open(DataSpec dataSpec);
 
         int Read(byte[] buffer, int offset, int readLength);

@@ -34,16 +34,10 @@ namespace MvvmCross.Platforms.Android.Core
             var app = new TApplication();
             ioc.RegisterSingleton<IMvxApplication>(app);
             app.Initialize();
-            InitializeLastChance();
         }
 
         /// <summary>The head's registrations, before the app initializes.</summary>
         protected virtual void InitializeFirstChance()
-        {
-        }
-
-        /// <summary>The head's registrations, after the app initialized.</summary>
-        protected virtual void InitializeLastChance()
         {
         }
     }

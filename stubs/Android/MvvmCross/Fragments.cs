@@ -34,15 +34,12 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
             container.RemoveAllViews();
             container.AddView(View);
             ViewModel.ViewCreated();
-            ViewModel.ViewAppearing();
             ViewModel.ViewAppeared();
         }
 
         internal void Detach()
         {
             Container.RemoveView(View);
-            ViewModel.ViewDisappearing();
-            ViewModel.ViewDisappeared();
             ViewModel.ViewDestroy(true);
         }
     }
@@ -50,10 +47,5 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
     /// <summary>A fragment for one view model type.</summary>
     public class MvxFragment<TViewModel> : MvxFragment where TViewModel : class, IMvxViewModel
     {
-        public new TViewModel ViewModel
-        {
-            get => (TViewModel)base.ViewModel;
-            set => base.ViewModel = value;
-        }
     }
 }

@@ -26,15 +26,7 @@ namespace MvvmCross.Platforms.Android.Views
         protected internal override void OnResume()
         {
             base.OnResume();
-            ViewModel?.ViewAppearing();
             ViewModel?.ViewAppeared();
-        }
-
-        protected internal override void OnPause()
-        {
-            base.OnPause();
-            ViewModel?.ViewDisappearing();
-            ViewModel?.ViewDisappeared();
         }
 
         protected internal override void OnDestroy()

@@ -8,7 +8,6 @@ namespace MvvmCross.Commands
     public interface IMvxCommand : ICommand
     {
         void Execute();
-        bool CanExecute();
     }
 
     /// <summary>Runs an action.</summary>
@@ -23,8 +22,6 @@ namespace MvvmCross.Commands
 
         public event EventHandler CanExecuteChanged { add { } remove { } }
 
-        public bool CanExecute() => true;
-
         public bool CanExecute(object parameter) => true;
 
         public void Execute() => _execute();
@@ -33,7 +30,7 @@ namespace MvvmCross.Commands
     }
 
     /// <summary>Runs an action on the item given.</summary>
-    public class MvxCommand<T> : IMvxCommand
+    public class MvxCommand<T> : ICommand
     {
         private readonly Action<T> _execute;
 
@@ -44,11 +41,7 @@ namespace MvvmCross.Commands
 
         public event EventHandler CanExecuteChanged { add { } remove { } }
 
-        public bool CanExecute() => true;
-
         public bool CanExecute(object parameter) => true;
-
-        public void Execute() => _execute(default(T));
 
         public void Execute(T parameter) => _execute(parameter);
 

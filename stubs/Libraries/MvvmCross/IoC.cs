@@ -13,7 +13,6 @@ namespace MvvmCross.IoC
         TInterface ConstructAndRegisterSingleton<TInterface, TType>() where TType : TInterface;
         void LazyConstructAndRegisterSingleton<TInterface, TType>() where TType : TInterface;
         T Resolve<T>();
-        object Resolve(Type type);
         object IoCConstruct(Type type);
     }
 

@@ -73,7 +73,6 @@ namespace MvvmCross.Presenters
         protected virtual void OnShown(IMvxViewModel viewModel)
         {
             viewModel.ViewCreated();
-            viewModel.ViewAppearing();
             viewModel.ViewAppeared();
         }
 
@@ -85,8 +84,6 @@ namespace MvvmCross.Presenters
 
         protected virtual void OnClosed(IMvxViewModel viewModel)
         {
-            viewModel.ViewDisappearing();
-            viewModel.ViewDisappeared();
             viewModel.ViewDestroy(true);
         }
     }

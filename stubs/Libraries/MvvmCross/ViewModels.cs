@@ -15,10 +15,7 @@ namespace MvvmCross.ViewModels
         void Prepare();
         Task Initialize();
         void ViewCreated();
-        void ViewAppearing();
         void ViewAppeared();
-        void ViewDisappearing();
-        void ViewDisappeared();
         void ViewDestroy(bool viewFinishing = true);
     }
 
@@ -34,10 +31,7 @@ namespace MvvmCross.ViewModels
         public virtual void Prepare() { }
         public virtual Task Initialize() => Task.CompletedTask;
         public virtual void ViewCreated() { }
-        public virtual void ViewAppearing() { }
         public virtual void ViewAppeared() { }
-        public virtual void ViewDisappearing() { }
-        public virtual void ViewDisappeared() { }
         public virtual void ViewDestroy(bool viewFinishing = true) { }
     }
 
@@ -72,12 +66,10 @@ namespace MvvmCross.ViewModels
     /// <summary>Opens the first screen.</summary>
     public interface IMvxAppStart
     {
-        void Start(object hint = null);
-        Task StartAsync(object hint = null);
-        bool IsStarted { get; }
+        Task StartAsync();
     }
 
-    /// <summary>Base app start: navigates to the first view model once.</summary>
+    /// <summary>Base app start: navigates to the first view model.</summary>
     public abstract class MvxAppStart : IMvxAppStart
     {
         protected MvxAppStart(IMvxApplication application, IMvxNavigationService navigationService)
@@ -87,15 +79,7 @@ namespace MvvmCross.ViewModels
 
         protected IMvxNavigationService NavigationService { get; }
 
-        public bool IsStarted { get; private set; }
-
-        public void Start(object hint = null) => StartAsync(hint).GetAwaiter().GetResult();
-
-        public async Task StartAsync(object hint = null)
-        {
-            IsStarted = true;
-            await NavigateToFirstViewModel(hint);
-        }
+        public Task StartAsync() => NavigateToFirstViewModel();
 
         protected virtual Task NavigateToFirstViewModel(object hint = null) => Task.CompletedTask;
     }
@@ -103,26 +87,14 @@ namespace MvvmCross.ViewModels
     /// <summary>Watches a task and hands its exception to the given handler.</summary>
     public class MvxNotifyTask
     {
-        private readonly Task _task;
-
         private MvxNotifyTask(Task task, Action<Exception> onException)
         {
-            _task = task;
-            Task = Watch(task, onException);
+            Watch(task, onException);
         }
 
         public static MvxNotifyTask Create(Func<Task> func, Action<Exception> onException) => Create(Run(func), onException);
 
         public static MvxNotifyTask Create(Task task, Action<Exception> onException) => new MvxNotifyTask(task, onException);
-
-        /// <summary>Completes once the watched task ended and any exception was handled.</summary>
-        public Task Task { get; }
-
-        public bool IsCompleted => _task.IsCompleted;
-
-        public bool IsFaulted => _task.IsFaulted;
-
-        public Exception Exception => _task.Exception;
 
         private static async Task Run(Func<Task> func) => await func();
 
@@ -166,10 +138,7 @@ namespace MvvmCross.ViewModels
     {
         public MvxViewModelRequest(Type viewModelType)
         {
-            ViewModelType = viewModelType;
         }
-
-        public Type ViewModelType { get; }
     }
 
     /// <summary>Asks the presenter to show an already built view model.</summary>

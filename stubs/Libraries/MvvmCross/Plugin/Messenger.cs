@@ -10,10 +10,7 @@ namespace MvvmCross.Plugin.Messenger
     {
         protected MvxMessage(object sender)
         {
-            Sender = sender;
         }
-
-        public object Sender { get; }
     }
 
     /// <summary>Identifies one subscription.</summary>
