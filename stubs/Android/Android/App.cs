@@ -44,8 +44,6 @@ namespace Android.App
     /// <summary>A screen: its window with the content view tree, and its lifecycle.</summary>
     public class Activity : Context
     {
-        private bool _resumed;
-
         public Activity()
         {
             Title = Resources.Resolve(GetType().GetCustomAttribute<ActivityAttribute>()?.Label);
@@ -87,10 +85,6 @@ namespace Android.App
         {
         }
 
-        protected internal virtual void OnPause()
-        {
-        }
-
         protected internal virtual void OnDestroy()
         {
         }
@@ -107,26 +101,11 @@ namespace Android.App
             Resume();
         }
 
-        internal void Resume()
-        {
-            _resumed = true;
-            OnResume();
-        }
-
-        internal void Pause()
-        {
-            if (!_resumed)
-            {
-                return;
-            }
-            _resumed = false;
-            OnPause();
-        }
+        internal void Resume() => OnResume();
 
         internal void Destroy()
         {
             IsFinishing = true;
-            Pause();
             OnDestroy();
         }
     }

@@ -16,7 +16,7 @@ namespace MvvmCross.Platforms.Android.Presenters
 {
     /// <summary>
     /// Shows the head's view for a view model where the head has one (the activity or fragment whose view model type it is):
-    /// an activity is created with the view model and run through its lifecycle, the one below stops (or, NoHistory, ends);
+    /// an activity is created with the view model and run through its lifecycle, the one below ends if it is NoHistory;
     /// a fragment goes into its host activity's content, replacing the fragment there. Other view models keep the stack
     /// presenter's behaviour. Activities holds the activities alive, the last on top.
     /// </summary>
@@ -137,7 +137,7 @@ namespace MvvmCross.Platforms.Android.Presenters
             }
         }
 
-        /// <summary>The activity on top stops as another screen opens over it; a NoHistory one ends.</summary>
+        /// <summary>A NoHistory activity on top ends as another screen opens over it.</summary>
         private void Leave()
         {
             var top = Activity;
@@ -145,10 +145,6 @@ namespace MvvmCross.Platforms.Android.Presenters
             {
                 lock (_activities) _activities.Remove(top);
                 top.Destroy();
-            }
-            else
-            {
-                top?.Pause();
             }
         }
     }

@@ -133,18 +133,15 @@ namespace MvvmCross.ViewModels
         public void Raise(T request) => Requested?.Invoke(this, new MvxValueEventArgs<T>(request));
     }
 
-    /// <summary>Asks the presenter to show a view model type.</summary>
+    /// <summary>A request to the presenter to show a view model.</summary>
     public class MvxViewModelRequest
     {
-        public MvxViewModelRequest(Type viewModelType)
-        {
-        }
     }
 
     /// <summary>Asks the presenter to show an already built view model.</summary>
     public class MvxViewModelInstanceRequest : MvxViewModelRequest
     {
-        public MvxViewModelInstanceRequest(IMvxViewModel viewModelInstance) : base(viewModelInstance.GetType())
+        public MvxViewModelInstanceRequest(IMvxViewModel viewModelInstance)
         {
             ViewModelInstance = viewModelInstance;
         }
