@@ -44,6 +44,7 @@ namespace lorveRix.Tests
         public void Job07_HomeListsTheClassCoursesWithImages_OpensACourseAndTheMenu(string @class)
         {
             lock (Portal.State) Student.Class = @class;
+            lock (Portal.State) Portal.State.Classes[0].Courses[1].Image = null; // course 5 has no overview image
             var home = SignIn();
             if (@class == "none")
             {
@@ -52,7 +53,7 @@ namespace lorveRix.Tests
                 return;
             }
             Assert.Equal(new[] { 4, 5 }, home.Courses.Select(c => c.Id));
-            Assert.All(home.Courses, c => Assert.StartsWith($"http://127.0.0.1/portal/pluginfile.php/course/{c.Id}/", c.ImageUrl));
+            Assert.Equal(new[] { "http://127.0.0.1/portal/pluginfile.php/course/4/math10.png", null }, home.Courses.Select(c => c.ImageUrl));
             Assert.True(Stored("2/courses."));
 
             Assert.Equal(new[] { 501 }, OpenCourse(home, 5).Lessons.Select(l => l.Id));
@@ -84,6 +85,22 @@ namespace lorveRix.Tests
             refused.DownloadCommand.Execute();
             Line("alert", refused.Title + ": " + Messages.ExeedLessonDownloadingMessage);
             Assert.Equal((false, true, 2), (Stored("2/lessons/402.mp4"), refused.NotDownload, Student.Downloads[402]));
+        }
+
+        [Fact]
+        public void Job09_DeletingALessonOfflineKeepsTheSelectedOneSelected()
+        {
+            var course = OpenCourse(SignIn(), 4);
+            course.Lessons.ToList().ForEach(Download);
+            Network(false);
+            Launch();
+            course = OpenCourse(Screen<HomeViewModel>(h => h.Courses?.Count == 1), 4);
+            var second = course.Lessons[1];
+            course.PlayLessonCommand.Execute(second);
+            Until(() => course.SelectedLessonIndex == 1);
+            course.Lessons[0].DeleteCommand.Execute();
+            Until(() => course.Lessons.Count == 1);
+            Assert.Equal((0, second), (course.SelectedLessonIndex, course.Lessons[0]));
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace Stubs.Portal
     }
 
     /// <summary>
-    /// A course with its overview image's file name and its lessons.
+    /// A course with its overview image's file name (null: it has none) and its lessons.
     /// </summary>
     public class PortalCourse
     {

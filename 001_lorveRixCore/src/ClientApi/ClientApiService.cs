@@ -9,6 +9,7 @@ using System.Web;
 using lorveRix.Core.Utils;
 using System.Collections.Specialized;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace lorveRix.Core.ClientApi
 {
@@ -146,9 +147,11 @@ namespace lorveRix.Core.ClientApi
             query.Add("platform", requestToken.platform);
             query.Add("version", Helpers.Truncate(requestToken.version, 32));
 
-            // Null is returned if the body is the JSON literal null, and a non-JSON body throws
-            // from the deserializer, outside the try in GetAsync.
-            return JsonConvert.DeserializeObject<ApiResponseToken>(await GetAsync(_pathTokenPhp, query));
+            // Posted as a form, so the password stays out of the URL. Null is returned if the body
+            // is the JSON literal null, and a non-JSON body throws from the deserializer, outside
+            // the try in PostAsync.
+            var body = query.AllKeys.Select(key => new KeyValuePair<string, string>(key, query[key])).ToList();
+            return JsonConvert.DeserializeObject<ApiResponseToken>(await PostAsync(_pathTokenPhp, body));
         }
 
         public async Task<ApiResponseRegister> Register(ApiRequestRegister requestRegister)
@@ -177,9 +180,8 @@ namespace lorveRix.Core.ClientApi
             var json = await GetAsync(_pathServerPhp, query);
             var jobject = JsonConvert.DeserializeObject<JObject>(json);
             var jtoken = jobject.SelectToken($"overviewfiles.{courseId}[0].fileurl");//overviewfiles.4[0].fileurl
-            // If the reply has no file for this course, SelectToken returns null and this line
-            // throws NullReferenceException rather than ApiException.
-            return jtoken.ToString();
+            // If the reply has no file for this course, there is no URL.
+            return jtoken?.ToString();
         }
 
         public async Task<List<ApiResponseCourse>> GetUserCourses(string token, int userId)

@@ -139,7 +139,7 @@ namespace lorveRix.Core.Services
 
                 // A full disk is detected by message text, which depends on the platform's
                 // wording.
-                if (e.InnerException is IOException && e.Message.Contains("Disk full"))
+                if (e.InnerException is IOException && e.InnerException.Message.Contains("Disk full"))
                 {
                     throw new LessonDownloaderException(Messages.DiskFullMessage);
                 }

@@ -68,14 +68,20 @@ namespace lorveRix.Core.ViewModels
 
             _deleteLessonSubscriptionToken = Messenger.Subscribe<DeleteLessonMessage>((msg) =>
             {
-                // Locks on Lessons because removals may arrive from another thread; Lessons is
-                // still null if this fires before Initialize ends.
+                // Locks on Lessons because removals may arrive from another thread; until
+                // Initialize has set Lessons, or when it failed, there is no list to remove from.
+                if (Lessons == null)
+                {
+                    return;
+                }
                 lock (Lessons) 
                 { 
                     var lesson = Lessons.FirstOrDefault(l => l.Id == msg.LessonId);
                     if (lesson != null)
                     {
                         Lessons.Remove(lesson);
+                        // The selected lesson may have moved up a row, or be gone (-1).
+                        SelectedLessonIndex = Lessons.IndexOf(_selectedLesson);
                     }
                 }
             }
@@ -153,8 +159,8 @@ namespace lorveRix.Core.ViewModels
             }
             catch (Exception ex)
             {
-                // Failures leave Lessons null, which the lock in PlayLesson and the delete handler
-                // depend on being set.
+                // Failures leave Lessons null, so the list shows nothing to play and the delete
+                // handler has nothing to remove.
                 OnException(ex);
             }
         }
