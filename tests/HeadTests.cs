@@ -66,6 +66,10 @@ namespace lorveRix.Tests
             Phone.Back();
             Assert.IsType<HomeViewModel>(Phone.Presenter.Top);
             Assert.Equal(Player.StateIdle, player.PlaybackState);
+            // Released with its screen: it reports nothing more.
+            lock (seen) seen.Clear();
+            player.PlayWhenReady = !player.PlayWhenReady;
+            lock (seen) Assert.Empty(seen);
         }
     }
 }

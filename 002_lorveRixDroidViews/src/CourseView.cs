@@ -196,9 +196,12 @@ namespace lorveRix.Droid.Views
         {
             base.OnDestroy();
 
-            // The player is stopped before it and its listener are disposed. Clearing the fields
-            // marks the activity as having no player.
+            // The player is stopped, its listener removed and the player released (its codecs and
+            // threads freed) before both are disposed. Clearing the fields marks the activity as
+            // having no player.
             _player.Stop();
+            _player.RemoveListener(_playerEventListener);
+            _player.Release();
             _playerEventListener.Dispose();
             _player.Dispose();
             _player = null;

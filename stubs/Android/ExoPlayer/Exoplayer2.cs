@@ -69,6 +69,11 @@ namespace Com.Google.Android.Exoplayer2
             lock (_listeners) _listeners.Add(listener);
         }
 
+        public void RemoveListener(IPlayerEventListener listener)
+        {
+            lock (_listeners) _listeners.Remove(listener);
+        }
+
         public void Prepare(IMediaSource mediaSource)
         {
             var source = (ExtractorMediaSource)mediaSource;
@@ -108,7 +113,8 @@ namespace Com.Google.Android.Exoplayer2
             SetState(Player.StateIdle);
         }
 
-        protected override void Dispose(bool disposing)
+        /// <summary>Frees the player: no more loading, and nothing more is reported to anyone. Disposing only lets go of the handle.</summary>
+        public void Release()
         {
             Restart();
             lock (_listeners) _listeners.Clear();
