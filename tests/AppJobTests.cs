@@ -226,7 +226,7 @@ namespace lorveRix.Tests
         {
             Phone.FreeSpace = 49L << 20;
             Launch();
-            Line("toast", Messages.DiskFullMessage2);
+            Line("toast", Messages.DiskFullWarningMessage);
             Phone.FreeSpace = null;
 
             OpenCourse(SignIn(), 4);

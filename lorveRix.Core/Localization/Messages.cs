@@ -28,7 +28,7 @@ namespace lorveRix.Core.Localization
         public const string NetworkIssueMessage = "تعذر الاتصال بالمنصة، يرجى التحقق من اتصالك بالإنترنت";
         public const string UnhandledExceptionMessage = "حدث خطأ غير متوقع، يرجى المحاولة لاحقا";
         public const string DiskFullMessage = "لا توجد مساحة كافية على جهازك لتحميل الدرس";
-        public const string DiskFullMessage2 = "المساحة المتاحة على جهازك أقل من 50 ميغابايت، يرجى تحرير بعض المساحة";
+        public const string DiskFullWarningMessage = "المساحة المتاحة على جهازك أقل من 50 ميغابايت، يرجى تحرير بعض المساحة";
         #endregion
 
         #region login and register

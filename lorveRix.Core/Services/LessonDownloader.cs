@@ -38,7 +38,7 @@ namespace lorveRix.Core.Services
         }
 
         public event EventHandler<LessonDownloaderEventArgs> Completed;
-        public event EventHandler Stated;
+        public event EventHandler Started;
         public event EventHandler<float> ProgressEvent;
 
         public Lesson Lesson { get; private set; }
@@ -60,7 +60,7 @@ namespace lorveRix.Core.Services
                 Progress = progress;
                 IsCompleted = false;
                 IsDownloading = true;
-                Stated?.Invoke(this, new EventArgs());
+                Started?.Invoke(this, new EventArgs());
 
                 using (_webClient = new WebClient())
                 {

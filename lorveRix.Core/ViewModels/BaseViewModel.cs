@@ -78,7 +78,7 @@ namespace lorveRix.Core.ViewModels
             }
             else if (exception is System.IO.IOException && exception.Message.Contains("Disk full"))
             {
-                UserDialogs.Instance.Alert(Messages.DiskFullMessage2, Messages.ErrorTitle, Messages.OkMessage);
+                UserDialogs.Instance.Alert(Messages.DiskFullWarningMessage, Messages.ErrorTitle, Messages.OkMessage);
             }
             else
             {

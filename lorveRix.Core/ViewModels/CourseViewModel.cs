@@ -106,8 +106,8 @@ namespace lorveRix.Core.ViewModels
                 {
                     // Each lesson's state is read from the application service so running
                     // downloads keep their downloader.
-                    var courses = await _clientApiService.GetUserLessons(_course.Id, ApplicationService.Token);
-                    foreach (var lesson in courses.ConvertTo(ApplicationService.Token))
+                    var lessons = await _clientApiService.GetUserLessons(_course.Id, ApplicationService.Token);
+                    foreach (var lesson in lessons.ConvertTo(ApplicationService.Token))
                     {
                         switch (ApplicationService.GetLessonState(lesson.Id))
                         {

@@ -50,11 +50,11 @@ namespace lorveRix.Core.ViewModels
         MvxNotifyTask _newAccountTask;
 
         #region constuctors
-        public LoginViewModel(ISystemInfoService systemInfoService, IClientApiService clientApiServic, IApplicationService applicationService, IErrorService errorService, IMvxMessenger messenger, IMvxNavigationService navigationService, IMvxLogProvider logProvider)
+        public LoginViewModel(ISystemInfoService systemInfoService, IClientApiService clientApiService, IApplicationService applicationService, IErrorService errorService, IMvxMessenger messenger, IMvxNavigationService navigationService, IMvxLogProvider logProvider)
             : base(applicationService, errorService, messenger, navigationService, logProvider)
         {
             _systemInfoService = systemInfoService;
-            _clientApiService = clientApiServic;
+            _clientApiService = clientApiService;
         }
         #endregion
 
@@ -274,11 +274,11 @@ namespace lorveRix.Core.ViewModels
                     Toast.ShowToast(Messages.NoConnectionMessage, Color.Red, TimeSpan.FromSeconds(2));
 
                 if (diskFullWarning)
-                    Toast.ShowToast(Messages.DiskFullMessage2, Color.Red, TimeSpan.FromSeconds(30));
+                    Toast.ShowToast(Messages.DiskFullWarningMessage, Color.Red, TimeSpan.FromSeconds(30));
             });
         }
 
-        public bool ValidateUsermame()
+        public bool ValidateUsername()
         {
             var result = _validator.Validate(nameof(Username));
 
@@ -302,7 +302,7 @@ namespace lorveRix.Core.ViewModels
         /// </summary>
         public bool Validate()
         {
-            bool validUsername = ValidateUsermame();
+            bool validUsername = ValidateUsername();
             bool validPassword = ValidatePassword();
 
             return validUsername && validPassword;

@@ -246,7 +246,7 @@ namespace lorveRix.Core.ViewModels
         }
 
         #region Validation
-        public void ValidateUsermame()
+        public void ValidateUsername()
         {
             var res = _validator.Validate(nameof(Username));
 
@@ -355,7 +355,7 @@ namespace lorveRix.Core.ViewModels
                 Toast.ShowToast(NoConnectionMessage, _validationErrorColor, TimeSpan.FromSeconds(2));
 
             if (ApplicationService.DiskFullWarning)
-                Toast.ShowToast(DiskFullMessage2, _validationErrorColor, TimeSpan.FromSeconds(30));
+                Toast.ShowToast(DiskFullWarningMessage, _validationErrorColor, TimeSpan.FromSeconds(30));
         }
 
         /// <summary>

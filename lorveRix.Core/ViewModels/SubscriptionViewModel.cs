@@ -19,7 +19,7 @@ namespace lorveRix.Core.ViewModels
     public class SubscriptionViewModel : BaseViewModel
     {
         private string _class;
-        private string _priceWithoutCurruncy;
+        private string _priceWithoutCurrency;
         private string _price;
         private string _currency;
         private bool _isInit;
@@ -52,7 +52,7 @@ namespace lorveRix.Core.ViewModels
                 .Instance
                 .ConfirmAsync(new ConfirmConfig()
                 {
-                    Message = String.Format("أنت على وشك الاشتراك مقابل " + _priceWithoutCurruncy + " " + _currency),
+                    Message = String.Format("أنت على وشك الاشتراك مقابل " + _priceWithoutCurrency + " " + _currency),
                     Title = "الاشتراك",
                     OkText = OkMessage,
                     CancelText = CancelMessage
@@ -120,11 +120,11 @@ namespace lorveRix.Core.ViewModels
 
                 var info = await _subscriptionService.GetSubscriptionInfo();
 
-                _priceWithoutCurruncy = info.Price;
+                _priceWithoutCurrency = info.Price;
                 _currency = info.Currency;
                 // The displayed price puts the currency first, for example "USD 9.99". The
                 // confirmation text puts it after the amount.
-                Price = _currency + " " + _priceWithoutCurruncy;
+                Price = _currency + " " + _priceWithoutCurrency;
 
                 // An existing transaction proof counts as already subscribed. Publishing a
                 // successful receipt sends it through the same completion path as a new purchase.

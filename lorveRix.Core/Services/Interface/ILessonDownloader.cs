@@ -9,7 +9,7 @@ namespace lorveRix.Core.Services.Interface
     /// </summary>
     public interface ILessonDownloader
     {
-        public event EventHandler Stated;
+        public event EventHandler Started;
 
         public event EventHandler<LessonDownloaderEventArgs> Completed;
 
