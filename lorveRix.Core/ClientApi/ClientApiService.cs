@@ -231,7 +231,7 @@ namespace lorveRix.Core.ClientApi
         /// </summary>
         public async Task<APIResponseSubscriptionActivation> SubscriptionActivation(APIRequestSubscriptionActivation requestSubscriptionActivation)
         {
-            var requestData = new System.Collections.Generic.Dictionary<string, string>();
+            var requestData = new Dictionary<string, string>();
             // Dictionary.Add throws on a duplicate key. The keys are fixed, but null values are
             // still serialized as JSON null.
             requestData.Add("userid", requestSubscriptionActivation.UserID);
@@ -263,7 +263,7 @@ namespace lorveRix.Core.ClientApi
 
         public async Task<APIResponseGetDevices> GetDevices(string token, int userId)
         {
-            var requestData = new System.Collections.Generic.Dictionary<string, string>();
+            var requestData = new Dictionary<string, string>();
             requestData.Add("userid", $"{userId}");
             requestData.Add("token", token);
 
@@ -290,7 +290,7 @@ namespace lorveRix.Core.ClientApi
 
         public async Task<APIResponseRemoveDevice> RemoveDevice(string token, int userId, int deviceId)
         {
-            var requestData = new System.Collections.Generic.Dictionary<string, string>();
+            var requestData = new Dictionary<string, string>();
             requestData.Add("userid", $"{userId}");
             requestData.Add("token", token);
             requestData.Add("id", $"{deviceId}");
@@ -318,7 +318,7 @@ namespace lorveRix.Core.ClientApi
 
         public async Task<APIResponseCurrentSemesterDates> GetCurrentSemesterDates(string token)
         {
-            var requestData = new System.Collections.Generic.Dictionary<string, string>();
+            var requestData = new Dictionary<string, string>();
             requestData.Add("token", token);
 
             try//! try catch needed to avoid app crash if an exception occured
@@ -344,7 +344,7 @@ namespace lorveRix.Core.ClientApi
 
         public async Task<APIResponseCheckDownloadLessons> CheckDownloadLesson(string token, int userId, int lessonId)
         {
-            var requestData = new System.Collections.Generic.Dictionary<string, string>();
+            var requestData = new Dictionary<string, string>();
             requestData.Add("userid", $"{userId}");
             requestData.Add("token", token);
             requestData.Add("id", $"{lessonId}");
@@ -372,7 +372,7 @@ namespace lorveRix.Core.ClientApi
 
         public async Task<APIResponseIncrementDownloadLesson> IncrementDownloadLesson(string token, int userId, int lessonId)
         {
-            var requestData = new System.Collections.Generic.Dictionary<string, string>();
+            var requestData = new Dictionary<string, string>();
             requestData.Add("userid", $"{userId}");
             requestData.Add("token", token);
             requestData.Add("id", $"{lessonId}");

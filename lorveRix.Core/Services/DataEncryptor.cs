@@ -1,3 +1,4 @@
+using lorveRix.Core.Services.Interface;
 using System.IO;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
@@ -9,7 +10,7 @@ namespace lorveRix.Core.Services
     /// passphrase always yields the same key and IV, so a given plaintext always encrypts to the
     /// same bytes.
     /// </summary>
-    public class DataEncryptor : Core.Services.Interface.IDataEncryptor
+    public class DataEncryptor : IDataEncryptor
     {
         bool _isEncryptorInitialized;
         const int _iterationsCount = 300;

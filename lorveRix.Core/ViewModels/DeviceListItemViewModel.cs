@@ -37,11 +37,11 @@ namespace lorveRix.Core.ViewModels
             switch (_device.Platform)
             {
                 case "Android":
-                    return $"res:baseline_android_black_48.png";
+                    return "res:baseline_android_black_48.png";
                 case "iOS":
-                    return $"res:baseline_phone_iphone_black_48.png";
+                    return "res:baseline_phone_iphone_black_48.png";
                 case "Win32NT":
-                    return $"res:baseline_desktop_windows_black_48.png";
+                    return "res:baseline_desktop_windows_black_48.png";
                 default:
                     // Unknown platforms get an empty image path.
                     return "";

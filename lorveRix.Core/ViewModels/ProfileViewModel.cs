@@ -83,7 +83,7 @@ namespace lorveRix.Core.ViewModels
         /// </summary>
         void ShowInfo()
         {
-            var message = "إسم المستخدم : " + ApplicationService.UserCredentials.Username + System.Environment.NewLine +
+            var message = "إسم المستخدم : " + ApplicationService.UserCredentials.Username + Environment.NewLine +
                 "كلمة المرور : " + ApplicationService.UserCredentials.Password;
 
             UserDialogs.Instance.Alert(message, Messages.AccountInformationText, Messages.OkMessage);

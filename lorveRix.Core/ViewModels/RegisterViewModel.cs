@@ -52,7 +52,7 @@ namespace lorveRix.Core.ViewModels
             : base(applicationService, errorService, messenger, navigationService, logProvider)
         {
             _clientApiService = clientApiService;
-            Title = Localization.Messages.RegisterViewTitle;
+            Title = RegisterViewTitle;
         }
 
         /* REGISTER */
@@ -113,13 +113,13 @@ namespace lorveRix.Core.ViewModels
                 switch (res.Error)
                 {
                     case "user_found":
-                        Utils.Toast.ShowToast(Localization.Messages.RegisteringUsernameExistedMessage, Color.Orange);
+                        Toast.ShowToast(RegisteringUsernameExistedMessage, Color.Orange);
                         break;
                     case "email_exist":
-                        Utils.Toast.ShowToast(Localization.Messages.RegisteringEmailExistedMessage, Color.Orange);
+                        Toast.ShowToast(RegisteringEmailExistedMessage, Color.Orange);
                         break;
                     default:
-                        Utils.Toast.ShowToast(res.Error + " : " + res.Input, Color.Orange);
+                        Toast.ShowToast(res.Error + " : " + res.Input, Color.Orange);
                         break;
 
                 }
@@ -219,7 +219,7 @@ namespace lorveRix.Core.ViewModels
                 RuleResult.Assert(RePassword == Password, RegisteringRepasswordNotMatchMessage));
 
             _validator.AddRule(nameof(Email), () =>
-                RuleResult.Assert(lorveRix.Core.Utils.Helpers.IsValidEmail(Email), RegisteringInvalidEmailFormatMessage));
+                RuleResult.Assert(Helpers.IsValidEmail(Email), RegisteringInvalidEmailFormatMessage));
 
             _validator.AddRequiredRule(() => Class, ClassRequiredRuleMessage);
 
@@ -321,7 +321,7 @@ namespace lorveRix.Core.ViewModels
             }
             else if (!resRePsw.IsValid)
             {
-                Toast.ShowToastTop(resRePsw.ErrorList[0].ToString(), _validationErrorColor, TimeSpan.FromSeconds(5));
+                Toast.ShowToastTop(resRePsw.ErrorList[0], _validationErrorColor, TimeSpan.FromSeconds(5));
             }
             else if (!resClss.IsValid)
             {

@@ -220,14 +220,12 @@ namespace lorveRix.Core.ViewModels
             // initialization never completed; other exceptions go to the base handler.
             if (exception is SubscriptionException)
             {
-                var barException = exception as SubscriptionException;
-
                 if (!_isInit)
                     NavigationService.Close(this);
 
                 UserDialogs
                     .Instance
-                    .Alert(barException.Message, null, null);
+                    .Alert(exception.Message, null, null);
             }
             else
                 base.OnException(exception);
