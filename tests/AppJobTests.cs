@@ -22,12 +22,12 @@ using Xunit;
 namespace lorveRix.Tests
 {
     /// <summary>
-    /// PLAN.md's jobs 6, 7 and 9 to 17 (job 8 is in HeadTests), each reached from the app's start as the user does.
+    /// The jobs after sign-in (the course screen's is in HeadTests), each reached from the app's start as the user does.
     /// </summary>
     public class AppJobTests : AppHarness
     {
         [Fact]
-        public void Job06_GuidesShowTheDownloadPageThenTheDevicesPage()
+        public void GuidesShowTheDownloadPageThenTheDevicesPage()
         {
             var page = OpenFromMenu<DownloadLessonsViewModel>(m => m.GoGuideView());
             Assert.Contains("50", WaitFor(() => Shown(page)));
@@ -41,7 +41,7 @@ namespace lorveRix.Tests
         [Theory]
         [InlineData("10")]
         [InlineData("none")]
-        public void Job07_HomeListsTheClassCoursesWithImages_OpensACourseAndTheMenu(string @class)
+        public void HomeListsTheClassCoursesWithImages_OpensACourseAndTheMenu(string @class)
         {
             lock (Portal.State) Student.Class = @class;
             lock (Portal.State) Portal.State.Classes[0].Courses[1].Image = null; // course 5 has no overview image
@@ -63,7 +63,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job09_DownloadALessonCountedByThePortal_RefusedOverTheLimit_AndDeleteIt()
+        public void DownloadALessonCountedByThePortal_RefusedOverTheLimit_AndDeleteIt()
         {
             var course = OpenCourse(SignIn(), 4);
             var lesson = course.Lessons.Single(l => l.Id == 401);
@@ -88,7 +88,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job09_DeletingALessonOfflineKeepsTheSelectedOneSelected()
+        public void DeletingALessonOfflineKeepsTheSelectedOneSelected()
         {
             var course = OpenCourse(SignIn(), 4);
             course.Lessons.ToList().ForEach(Download);
@@ -104,7 +104,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job10_MenuOpensProfileSettingsAboutGuidesAndSubscription()
+        public void MenuOpensProfileSettingsAboutGuidesAndSubscription()
         {
             var menu = OpenFromMenu<MenuViewModel>(m => { });
             var entries = new (Action, Type)[]
@@ -124,7 +124,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job11_ProfileShowsNameIdAndAccount_LogOutReturnsToLogin_SigningInAgainOpensHome()
+        public void ProfileShowsNameIdAndAccount_LogOutReturnsToLogin_SigningInAgainOpensHome()
         {
             var profile = OpenFromMenu<ProfileViewModel>(m => m.GoProfileView());
             Assert.Equal(("سارة أحمد", "2"), (profile.FullName, profile.UserId));
@@ -147,7 +147,7 @@ namespace lorveRix.Tests
         [InlineData(false, 0, "[toast] " + Messages.RemoveDevicesOneChanceMessage)]
         [InlineData(false, 2, "[alert] " + Messages.RemoveDeviceExeedMessage)]
         [InlineData(true, 1, "[toast] " + Messages.RemoveDevicesZeroChanceMessage)]
-        public void Job12_DevicesMarkThisOne_RemovingOneAfterConfirmingSaysTheChancesLeft(bool thisOne, int removalsDone, string line)
+        public void DevicesMarkThisOne_RemovingOneAfterConfirmingSaysTheChancesLeft(bool thisOne, int removalsDone, string line)
         {
             AddDevice("other-phone");
             var settings = OpenFromMenu<SettingsViewModel>(m => m.GoSettingsView());
@@ -169,7 +169,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job13_AboutShowsTheVersion_OpensEachLink_AndShares()
+        public void AboutShowsTheVersion_OpensEachLink_AndShares()
         {
             var about = OpenFromMenu<AboutViewModel>(m => m.GoAboutView());
             Assert.Equal("1.0", about.Version);
@@ -183,7 +183,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job14_SubscriptionNeedsAClass_UnpaidFails_PaidIsActivatedByThePortal()
+        public void SubscriptionNeedsAClass_UnpaidFails_PaidIsActivatedByThePortal()
         {
             var subscription = OpenFromMenu<SubscriptionViewModel>(m => m.GoSubscriptionView());
             Assert.Equal("USD 9.99", subscription.Price);
@@ -206,7 +206,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job15_UnhandledErrorsAreSent_OrKeptUntilThePortalIsReachable()
+        public void UnhandledErrorsAreSent_OrKeptUntilThePortalIsReachable()
         {
             SignIn();
             LoseTask("sent at once", () => ReadPortal(p => p.ErrorReports.Any(r => r.ErrorMessage.Contains("sent at once") && r.UserId == 2)));
@@ -222,7 +222,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job16_UnderFiftyMegabytesWarns_LosingTheNetworkClosesTheCourseAndIsToasted_RegainingItToo()
+        public void UnderFiftyMegabytesWarns_LosingTheNetworkClosesTheCourseAndIsToasted_RegainingItToo()
         {
             Phone.FreeSpace = 49L << 20;
             Launch();
@@ -238,7 +238,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job17_SemesterIsFetchedStoredEncryptedAndLoadedBack()
+        public void SemesterIsFetchedStoredEncryptedAndLoadedBack()
         {
             SignIn();
             Assert.DoesNotContain("2026", File.ReadAllText(Path.Combine(DataDir, "semeste.")));

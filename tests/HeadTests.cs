@@ -17,13 +17,13 @@ using Xunit;
 namespace lorveRix.Tests
 {
     /// <summary>
-    /// PLAN.md's job 8 (Course) on the Android head's CourseView, through the app's own start on the phone stand-in,
+    /// The course screen on the Android head's CourseView, through the app's own start on the phone stand-in,
     /// against the portal stand-in.
     /// </summary>
     public class HeadTests : AppHarness
     {
         [Fact]
-        public void Job08_CourseListsItsLessons_PlaysTheSelectedStreamedOrDownloaded_RotationSizesThePlayer()
+        public void CourseListsItsLessons_PlaysTheSelectedStreamedOrDownloaded_RotationSizesThePlayer()
         {
             OpenCourse(SignIn(), 4);
             var view = (CourseView)Phone.Presenter.ViewOf(Top);

@@ -14,12 +14,12 @@ using Xunit;
 namespace lorveRix.Tests
 {
     /// <summary>
-    /// PLAN.md's jobs 1 to 5 (start, sign in, auto sign-in, register, welcome), each reached from the app's start as the user does.
+    /// Start, sign in, auto sign-in, register and welcome, each reached from the app's start as the user does.
     /// </summary>
     public class SignInJobTests : AppHarness
     {
         [Fact]
-        public void Job01_StartOpensLoginWithoutAStoredSignIn_AutoSignInWithOne()
+        public void StartOpensLoginWithoutAStoredSignIn_AutoSignInWithOne()
         {
             Launch();
             Screen<LoginViewModel>(l => l.IsConnected);
@@ -35,7 +35,7 @@ namespace lorveRix.Tests
         [InlineData("", "", 0, null)]
         [InlineData("student10", "Wrong1234", 0, Messages.InvalidLoginMessage)]
         [InlineData("student10", "Student10", 2, Messages.InvalidDeviceMessage)]
-        public void Job02_SignInRefusedSaysWhy(string username, string password, int otherDevices, string toast)
+        public void SignInRefusedSaysWhy(string username, string password, int otherDevices, string toast)
         {
             for (var i = 0; i < otherDevices; i++) AddDevice("other-" + i);
             Launch();
@@ -59,7 +59,7 @@ namespace lorveRix.Tests
         }
 
         [Fact]
-        public void Job02_SignInStoresTheSessionEncryptedAndOpensWelcome()
+        public void SignInStoresTheSessionEncryptedAndOpensWelcome()
         {
             SignInToWelcome();
 
@@ -73,7 +73,7 @@ namespace lorveRix.Tests
         [InlineData(false, 30, typeof(HomeViewModel))]
         [InlineData(false, 31, typeof(LoginViewModel))]
         [InlineData(false, -1, typeof(LoginViewModel))]
-        public void Job03_AutoSignInRefusedOnlineOrOfflineByTheLastConnection(bool online, int daysAgo, Type screen)
+        public void AutoSignInRefusedOnlineOrOfflineByTheLastConnection(bool online, int daysAgo, Type screen)
         {
             var home = SignIn();
             Download(OpenCourse(home, 4).Lessons.Single(l => l.Id == 402));
@@ -112,7 +112,7 @@ namespace lorveRix.Tests
         [InlineData("STUDENT10", "new@school.example", "Newpupil1", Messages.RegisteringUsernameExistedMessage)]
         [InlineData("newpupil1", "student10@school.example", "Newpupil1", Messages.RegisteringEmailExistedMessage)]
         [InlineData("newpupil1", "new@school.example", "Newpupil1", null)]
-        public void Job04_RegisterRefusedSaysWhy_ElseReturnsToLogin(string username, string email, string repeat, string toast)
+        public void RegisterRefusedSaysWhy_ElseReturnsToLogin(string username, string email, string repeat, string toast)
         {
             Launch();
             Screen<LoginViewModel>(l => l.IsConnected).NewAccountCommand.Execute();
@@ -138,7 +138,7 @@ namespace lorveRix.Tests
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
-        public void Job05_WelcomeSkipOpensHome_ContinueOpensTheGuides(bool @continue)
+        public void WelcomeSkipOpensHome_ContinueOpensTheGuides(bool @continue)
         {
             var welcome = SignInToWelcome();
             (@continue ? welcome.ContinueCommand : welcome.SkipCommand).Execute();
